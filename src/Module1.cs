@@ -85,6 +85,7 @@ namespace HeadSets.Plantronics.PlantronicsSdkAdapter
 
 internal partial class Module1
 {
+    [UnmanagedCallersOnly]
     internal static unsafe void OnTalkButtonPressed(
       global::HeadSets.Plantronics.PlantronicsSdkAdapter.CMDeviceEventCallback* e,
       global::DeviceEventArgs* args)
@@ -92,6 +93,7 @@ internal partial class Module1
         global::HeadSets.Logging.WriteTrace(global::HeadSets.Plantronics.PlantronicsSdkAdapter.Adapter.Tag, "onTalkButtonPressed");
 
     }
+    [UnmanagedCallersOnly]
     internal static unsafe void OnMuteStateChanged(
 
       global::HeadSets.Plantronics.PlantronicsSdkAdapter.CMDeviceEventCallback* e,
@@ -114,6 +116,7 @@ internal partial class Module1
         }
 
     }
+    [UnmanagedCallersOnly]
     internal static unsafe void OnButtonPressed(
 
       global::HeadSets.Plantronics.PlantronicsSdkAdapter.CMDeviceEventCallback* e,
@@ -122,6 +125,7 @@ internal partial class Module1
         global::HeadSets.Logging.WriteTrace(global::HeadSets.Plantronics.PlantronicsSdkAdapter.Adapter.Tag, "onButtonPressed");
 
     }
+    [UnmanagedCallersOnly]
     internal static unsafe void OnAudioStateChanged(
 
       global::HeadSets.Plantronics.PlantronicsSdkAdapter.CMDeviceEventCallback* e,
@@ -130,6 +134,7 @@ internal partial class Module1
         global::HeadSets.Logging.WriteTrace(global::HeadSets.Plantronics.PlantronicsSdkAdapter.Adapter.Tag, "onAudioStateChanged");
 
     }
+    [UnmanagedCallersOnly]
     internal static unsafe void OnFlashButtonPressed(
 
       global::HeadSets.Plantronics.PlantronicsSdkAdapter.CMDeviceEventCallback* e,
@@ -138,6 +143,7 @@ internal partial class Module1
         global::HeadSets.Logging.WriteTrace(global::HeadSets.Plantronics.PlantronicsSdkAdapter.Adapter.Tag, "onFlashButtonPressed");
 
     }
+    [UnmanagedCallersOnly]
     internal static unsafe void OnSmartButtonPressed(
 
       global::HeadSets.Plantronics.PlantronicsSdkAdapter.CMDeviceEventCallback* e,
@@ -146,6 +152,7 @@ internal partial class Module1
         global::HeadSets.Logging.WriteTrace(global::HeadSets.Plantronics.PlantronicsSdkAdapter.Adapter.Tag, "onSmartButtonPressed");
 
     }
+    [UnmanagedCallersOnly]
     internal static unsafe void OnBaseButtonPressed(
 
       global::HeadSets.Plantronics.PlantronicsSdkAdapter.CMDeviceListenerCallback* e,
@@ -154,6 +161,7 @@ internal partial class Module1
         global::HeadSets.Logging.WriteTrace(global::HeadSets.Plantronics.PlantronicsSdkAdapter.Adapter.Tag, "onBaseButtonPressed");
 
     }
+    [UnmanagedCallersOnly]
     internal static unsafe void OnATDStateChanged(
 
       global::HeadSets.Plantronics.PlantronicsSdkAdapter.CMDeviceListenerCallback* e,
@@ -162,6 +170,7 @@ internal partial class Module1
         global::HeadSets.Logging.WriteTrace(global::HeadSets.Plantronics.PlantronicsSdkAdapter.Adapter.Tag, "onATDStateChanged");
 
     }
+    [UnmanagedCallersOnly]
     internal static unsafe void OnBaseStateChanged(
 
       global::HeadSets.Plantronics.PlantronicsSdkAdapter.CMDeviceListenerCallback* e,
@@ -170,6 +179,7 @@ internal partial class Module1
         global::HeadSets.Logging.WriteTrace(global::HeadSets.Plantronics.PlantronicsSdkAdapter.Adapter.Tag, "onBaseStateChanged");
 
     }
+    [UnmanagedCallersOnly]
     internal static unsafe void OnHeadsetButtonPressed(
 
       global::HeadSets.Plantronics.PlantronicsSdkAdapter.CMDeviceListenerCallback* e,
@@ -178,6 +188,7 @@ internal partial class Module1
         global::HeadSets.Logging.WriteTrace(global::HeadSets.Plantronics.PlantronicsSdkAdapter.Adapter.Tag, "onHeadsetButtonPressed");
 
     }
+    [UnmanagedCallersOnly]
     internal static unsafe void OnHeadsetStateChanged(
 
       global::HeadSets.Plantronics.PlantronicsSdkAdapter.CMDeviceListenerCallback* e,
@@ -480,65 +491,61 @@ internal partial class Module1
     [ReliabilityContractAttribute(Consistency.WillNotCorruptState, Cer.Success)]
     public static extern unsafe void* EncodePointer(void* _Ptr);
 
-    [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
+    [MethodImpl(MethodImplOptions.PreserveSig)]
+    [DllImport("msvcrt.dll", CallingConvention = CallingConvention.Cdecl, EntryPoint = "malloc")]
     [SuppressUnmanagedCodeSecurity]
     internal static unsafe extern void* @new(uint p0);
 
-    [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
+    [MethodImpl(MethodImplOptions.PreserveSig)]
+    [DllImport("msvcrt.dll", CallingConvention = CallingConvention.Cdecl, EntryPoint = "free")]
     [SuppressUnmanagedCodeSecurity]
     internal static unsafe extern void DeleteArray(void* p0, uint p1);
 
-    [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
+    [MethodImpl(MethodImplOptions.PreserveSig)]
+    [DllImport("msvcrt.dll", CallingConvention = CallingConvention.Cdecl, EntryPoint = "free")]
     [SuppressUnmanagedCodeSecurity]
     internal static unsafe extern void delete(void* p0, uint p1);
-    [DllImport("", CallingConvention = CallingConvention.Cdecl, SetLastError = true, EntryPoint = "")]
-    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("msvcrt.dll", CallingConvention = CallingConvention.Cdecl, SetLastError = true, EntryPoint = "__std_exception_destroy")]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void __std_exception_destroy(global::__std_exception_data* p0);
-    [DllImport("", CallingConvention = CallingConvention.Cdecl, SetLastError = true, EntryPoint = "")]
-    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("msvcrt.dll", CallingConvention = CallingConvention.Cdecl, SetLastError = true, EntryPoint = "__std_exception_copy")]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void __std_exception_copy(global::__std_exception_data* p0, global::__std_exception_data* p1);
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
-    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("HeadsetSdk.dll", EntryPoint = "ShutDownSpokesRuntime", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern void ShutDownSpokesRuntime();
-    [DllImport("", CallingConvention = CallingConvention.Cdecl, SetLastError = true, EntryPoint = "")]
-    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("HeadsetSdk.dll", CallingConvention = CallingConvention.Cdecl, SetLastError = true, EntryPoint = "getSessionManager")]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe global::SMResult getSessionManager(global::ISessionManager** p0);
-    [DllImport("", CallingConvention = CallingConvention.Cdecl, SetLastError = true, EntryPoint = "")]
-    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("HeadsetSdk.dll", CallingConvention = CallingConvention.Cdecl, SetLastError = true, EntryPoint = "InitSpokesRuntime")]
     [SuppressUnmanagedCodeSecurity]
     internal static extern int InitSpokesRuntime();
-    [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
+    [MethodImpl(MethodImplOptions.PreserveSig)]
+    [DllImport("msvcrt.dll", CallingConvention = CallingConvention.Cdecl, EntryPoint = "free")]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void delete(void* p0);
-    [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
+    [MethodImpl(MethodImplOptions.PreserveSig)]
+    [DllImport("msvcrt.dll", CallingConvention = CallingConvention.Cdecl, EntryPoint = "_getFiberPtrId")]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void* _getFiberPtrId();
-    [MethodImpl(MethodImplOptions.Unmanaged)]
-    [DllImport("", CallingConvention = CallingConvention.Cdecl, SetLastError = true, EntryPoint = "")]
+    [DllImport("msvcrt.dll", CallingConvention = CallingConvention.Cdecl, SetLastError = true, EntryPoint = "_cexit")]
     [SuppressUnmanagedCodeSecurity]
     internal static extern void _cexit();
-    [DllImport("", CallingConvention = CallingConvention.StdCall, SetLastError = true, EntryPoint = "")]
-    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("KERNEL32.dll", CallingConvention = CallingConvention.StdCall, SetLastError = true, EntryPoint = "Sleep")]
     [SuppressUnmanagedCodeSecurity]
     internal static extern void Sleep(uint p0);
-    [MethodImpl(MethodImplOptions.Unmanaged)]
-    [DllImport("", CallingConvention = CallingConvention.Cdecl, SetLastError = true, EntryPoint = "")]
+    [DllImport("msvcrt.dll", CallingConvention = CallingConvention.Cdecl, SetLastError = true, EntryPoint = "abort")]
     [SuppressUnmanagedCodeSecurity]
     internal static extern void abort();
-    [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
+    [MethodImpl(MethodImplOptions.PreserveSig)]
+    [DllImport("msvcrt.dll", CallingConvention = CallingConvention.Cdecl, EntryPoint = "__security_init_cookie")]
     [SuppressUnmanagedCodeSecurity]
     internal static extern void __security_init_cookie();
-    [MethodImpl(MethodImplOptions.Unmanaged)]
-    [DllImport("", CallingConvention = CallingConvention.Cdecl, SetLastError = true, EntryPoint = "")]
+    [DllImport("msvcrt.dll", CallingConvention = CallingConvention.Cdecl, SetLastError = true, EntryPoint = "__FrameUnwindFilter")]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe int __FrameUnwindFilter(global::_EXCEPTION_POINTERS* p0);
-    [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    [DllImport("", CallingConvention = CallingConvention.Cdecl, SetLastError = true, EntryPoint = "")]
+    [DllImport("msvcrt.dll", CallingConvention = CallingConvention.Cdecl, SetLastError = true, EntryPoint = "terminate")]
     internal static extern void terminate();
 
     [ReliabilityContractAttribute(Consistency.WillNotCorruptState, Cer.Success)]
@@ -628,9 +635,9 @@ internal partial class Module1
     [SecuritySafeCritical]
     internal static unsafe string GcRootGet(global::GcRootString* e)
     {
-        // The handle is kept as a 32-bit int in the first four bytes of the root. Reading and
-        // writing it assumes a handle fits in that int.
-        global::System.Runtime.InteropServices.GCHandle handle = (global::System.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
+        // The handle is kept pointer-sized at the start of the root, so it fits on 32-bit and
+        // 64-bit alike.
+        global::System.Runtime.InteropServices.GCHandle handle = (global::System.Runtime.InteropServices.GCHandle)new IntPtr(*(nint*)e);
         return (string)handle.Target;
     }
 
@@ -638,7 +645,7 @@ internal partial class Module1
     [SecurityCritical]
     internal static unsafe global::GcRootString* GcRootSet(global::GcRootString* e, string t)
     {
-        global::System.Runtime.InteropServices.GCHandle handle = (global::System.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
+        global::System.Runtime.InteropServices.GCHandle handle = (global::System.Runtime.InteropServices.GCHandle)new IntPtr(*(nint*)e);
         handle.Target = t;
         return e;
     }
@@ -646,10 +653,10 @@ internal partial class Module1
     [SecurityCritical]
     internal static unsafe void GcRootFree(global::GcRootString* e)
     {
-        global::System.Runtime.InteropServices.GCHandle handle = (global::System.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
+        global::System.Runtime.InteropServices.GCHandle handle = (global::System.Runtime.InteropServices.GCHandle)new IntPtr(*(nint*)e);
         // The slot is zeroed after Free so that no stale handle value stays behind.
         handle.Free();
-        *(int*)e = 0;
+        *(nint*)e = 0;
     }
 
     [DebuggerStepThrough]
@@ -659,7 +666,7 @@ internal partial class Module1
         // Allocated with a null target. GcRootSet fills in the string later, and GcRootFree must
         // release it.
         IntPtr handle = (IntPtr)global::System.Runtime.InteropServices.GCHandle.Alloc((object)null);
-        *(int*)e = (int)handle.ToPointer();
+        *(nint*)e = (nint)handle.ToPointer();
         return e;
     }
 
