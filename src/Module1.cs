@@ -45,8 +45,9 @@ namespace HeadSets.Plantronics.PlantronicsSdkAdapter
         /// </summary>
         public static void raise_CallbackEvent(object sender, CallbackEventArgs e)
         {
-            if (_CallbackEvent != null)
-                _CallbackEvent(sender, e);
+            EventHandler<CallbackEventArgs> handler = _CallbackEvent;
+            if (handler != null)
+                handler(sender, e);
         }
         /// <summary>
         /// Shared by all callers, since Adapter is static-only and its constructor is private.
