@@ -7,23 +7,23 @@ internal partial class Module1
     internal static uint __scrt_native_dllmain_reason;
     internal static global::__scrt_native_startup_state __scrt_current_native_startup_state;
     /// <summary>
-    /// db: the process-wide part is set up. di: the native part is set up. df: the C runtime must
-    /// be shut down (_cexit). cz: the default domain must be torn down by the last reference.
+    /// The default domain's start-up: its process-wide part and native part are set up, it started
+    /// the C runtime (so _cexit must shut it down), and it must be torn down by the last reference.
     /// </summary>
-    internal static bool db;
-    internal static bool di;
-    internal static bool df;
-    internal static bool cz;
+    internal static bool DefaultDomainInitializedPerProcess;
+    internal static bool DefaultDomainInitializedNative;
+    internal static bool DefaultDomainStartedCrt;
+    internal static bool DefaultDomainInitialized;
     /// <summary>
     /// The count of references to the module, taken by InitializeLanguageSupport.
     /// </summary>
-    internal static int dc;
+    internal static int ModuleRefCount;
     /// <summary>
     /// The process-wide exit list: start and end stored encoded, and its size.
     /// </summary>
-    internal static unsafe delegate*<void>* dt;
-    internal static unsafe delegate*<void>* dx;
-    internal static uint du;
+    internal static unsafe delegate*<void>* __onexitbegin_m;
+    internal static unsafe delegate*<void>* __onexitend_m;
+    internal static uint __exit_list_size_m;
 
     /// <summary>
     /// What a C++ module's loader does: a LanguageSupport on the stack, initialized, then destroyed.
@@ -44,18 +44,18 @@ internal partial class Module1
     }
 
     // Whether the module has process-wide state to set up: its process-wide exit list.
-    internal static bool fp()
+    internal static bool HasPerProcess()
     {
         return true;
     }
 
     // Whether the module has native parts to start: the C runtime that _cexit shuts down.
-    internal static bool fq()
+    internal static bool HasNative()
     {
         return true;
     }
 
-    internal static unsafe void gh(global::CrtImplementationDetails.LanguageSupport* e)
+    internal static unsafe void InitializeAppDomain(global::CrtImplementationDetails.LanguageSupport* e)
     {
         if (NeedsInitialization())
             InitializeDefaultAppDomain(e);
@@ -65,22 +65,22 @@ internal partial class Module1
         Initialized = 1;
     }
 
-    internal static void ft()
+    internal static void InitializeDefaultDomain()
     {
         _initatexit_m();
-        db = true;
-        di = true;
-        df = true;
-        cz = true;
+        DefaultDomainInitializedPerProcess = true;
+        DefaultDomainInitializedNative = true;
+        DefaultDomainStartedCrt = true;
+        DefaultDomainInitialized = true;
         __scrt_current_native_startup_state = global::__scrt_native_startup_state.initialized;
     }
 
-    internal static unsafe void gk()
+    internal static unsafe void TearDownDefaultDomain()
     {
         if (NeedsUninitialization())
         {
             UninitializeDefaultDomain(null);
-            cz = false;
+            DefaultDomainInitialized = false;
         }
     }
 
@@ -91,7 +91,7 @@ internal partial class Module1
 
     internal static unsafe void _exit_callback()
     {
-        RunExitList(ref dt, ref dx, ref du);
+        RunExitList(ref __onexitbegin_m, ref __onexitend_m, ref __exit_list_size_m);
     }
 
     /// <summary>
@@ -112,18 +112,18 @@ internal partial class Module1
         DeallocGlobalLock();
     }
 
-    internal static unsafe void gx(object value)
+    internal static unsafe void SetLockObject(object value)
     {
         LockHandle = global::System.Runtime.InteropServices.GCHandle.ToIntPtr(global::System.Runtime.InteropServices.GCHandle.Alloc(value)).ToPointer();
     }
 
-    internal static object gy()
+    internal static object GetLockObject()
     {
         ValueType handle = GetLockHandle();
         return handle == null ? null : ((global::System.Runtime.InteropServices.GCHandle)handle).Target;
     }
 
-    internal static unsafe void gz()
+    internal static unsafe void FreeLockObject()
     {
         ((global::System.Runtime.InteropServices.GCHandle)GetLockHandle()).Free();
         LockHandle = null;

@@ -366,13 +366,13 @@ internal partial class Module1
     {
         // Either condition alone is enough. The second one also needs the native start-up state to
         // still be uninitialized.
-        return (fp() && !db) || (fq() && !di && __scrt_current_native_startup_state == global::__scrt_native_startup_state.uninitialized);
+        return (HasPerProcess() && !DefaultDomainInitializedPerProcess) || (HasNative() && !DefaultDomainInitializedNative && __scrt_current_native_startup_state == global::__scrt_native_startup_state.uninitialized);
     }
 
     [return: MarshalAsAttribute(UnmanagedType.U1)]
     internal static bool NeedsUninitialization()
     {
-        return cz;
+        return DefaultDomainInitialized;
     }
 
     internal static void ResetInitialized()
@@ -415,7 +415,7 @@ internal partial class Module1
     {
         // Records the failure text for the default-domain step before it runs.
         GcRootSet((global::GcRootString*)e, "The C++ module failed to load while attempting to initialize the default appdomain.\n");
-        ft();
+        InitializeDefaultDomain();
     }
 
     [SecurityCritical]
@@ -438,20 +438,20 @@ internal partial class Module1
     {
         // The exit callbacks run first, before any state below is cleared.
         _exit_callback();
-        db = false;
+        DefaultDomainInitializedPerProcess = false;
         int result;
-        // _cexit runs and the start-up state is reset only while df is set. df is cleared
-        // afterwards, so a second call skips _cexit. The result is 0 on both branches.
-        if (df)
+        // _cexit runs and the start-up state is reset only while DefaultDomainStartedCrt is set. It
+        // is cleared afterwards, so a second call skips _cexit. The result is 0 on both branches.
+        if (DefaultDomainStartedCrt)
         {
             _cexit();
             __scrt_current_native_startup_state = global::__scrt_native_startup_state.uninitialized;
             result = 0;
-            df = false;
+            DefaultDomainStartedCrt = false;
         }
         else
             result = 0;
-        di = false;
+        DefaultDomainInitializedNative = false;
         return result;
     }
 
@@ -468,11 +468,11 @@ internal partial class Module1
             if (Interlocked.Exchange(ref Uninitialized, 1) == 0)
             {
                 // The count is decremented before the app-domain exit callbacks run, and only the
-                // caller that brings it to zero goes on to gk.
-                bool lastReference = Interlocked.Decrement(ref dc) == 0;
+                // caller that brings it to zero goes on to TearDownDefaultDomain.
+                bool lastReference = Interlocked.Decrement(ref ModuleRefCount) == 0;
                 UninitializeAppDomain();
                 if (lastReference)
-                    gk();
+                    TearDownDefaultDomain();
             }
         }
     }
@@ -561,10 +561,10 @@ internal partial class Module1
         // was taken.
         try
         {
-            bool lastReference = Interlocked.Decrement(ref dc) == 0;
+            bool lastReference = Interlocked.Decrement(ref ModuleRefCount) == 0;
             UninitializeAppDomain();
             if (lastReference)
-                gk();
+                TearDownDefaultDomain();
         }
         catch (global::System.Exception nestedException)
         {
@@ -612,10 +612,10 @@ internal partial class Module1
                 // The increment sits in a finally block so a thread abort cannot land between
                 // incrementing and recording it. referenceAdded tells the catch whether Cleanup
                 // must undo it.
-                Interlocked.Increment(ref dc);
+                Interlocked.Increment(ref ModuleRefCount);
                 referenceAdded = true;
             }
-            gh(e);
+            InitializeAppDomain(e);
         }
         catch (global::System.Exception exception)
         {
@@ -687,9 +687,9 @@ internal partial class Module1
     [DebuggerStepThrough]
     internal static unsafe void CreateLock(object value)
     {
-        // The stored handle is cleared before gx receives the new object.
+        // The stored handle is cleared before SetLockObject receives the new object.
         LockHandle = null;
-        gx(value);
+        SetLockObject(value);
     }
     [DebuggerStepThrough]
     [SecurityCritical]
@@ -697,7 +697,7 @@ internal partial class Module1
     internal static bool IsLockInitialized()
     {
         bool result;
-        if (gy() == null)
+        if (GetLockObject() == null)
             result = false;
         else
             result = true;
@@ -720,9 +720,9 @@ internal partial class Module1
     internal static void ReleaseLockReference()
     {
         LockRefCount = LockRefCount - 1;
-        // Only the release that brings the count to exactly 0 calls gz.
+        // Only the release that brings the count to exactly 0 calls FreeLockObject.
         if (LockRefCount == 0)
-            gz();
+            FreeLockObject();
     }
     [SecurityCritical]
     [return: MarshalAs(UnmanagedType.U1)]
@@ -754,10 +754,10 @@ internal partial class Module1
             IntPtr buffer = Marshal.AllocHGlobal(128);
             // The start pointer is stored encoded. Readers must pass it through DecodePointer
             // before use.
-            dt = (delegate*<void>*)EncodePointer(buffer.ToPointer());
+            __onexitbegin_m = (delegate*<void>*)EncodePointer(buffer.ToPointer());
             // Start equal to end marks the exit list as empty.
-            dx = dt;
-            du = 32u;
+            __onexitend_m = __onexitbegin_m;
+            __exit_list_size_m = 32u;
             // Returns 0 when the global lock could not be obtained, and 1 only after the list is
             // set up.
             result = 1;

@@ -27,7 +27,7 @@ namespace HeadSets.Tests
             Assert.Equal(1, Module1.Initialized);
             Assert.True(Module1.NeedsUninitialization());
             Assert.True(Module1.IsLockInitialized());
-            Assert.Equal(32u, Module1.du);
+            Assert.Equal(32u, Module1.__exit_list_size_m);
             Assert.Equal(32u, Module1.__exit_list_size_app_domain);
             // .NET 10 keeps AppDomain.ProcessExit's handlers in the event's private field.
             var processExit = (Delegate)typeof(AppDomain).GetField("ProcessExit", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(AppDomain.CurrentDomain);
@@ -40,21 +40,21 @@ namespace HeadSets.Tests
             ran.Clear();
             AddExitEntry(ref Module1.__onexitend_app_domain, &First);
             AddExitEntry(ref Module1.__onexitend_app_domain, &Second);
-            AddExitEntry(ref Module1.dx, &ProcessWide);
+            AddExitEntry(ref Module1.__onexitend_m, &ProcessWide);
 
             Module1.DomainUnload(null, EventArgs.Empty);
             Module1.DomainUnload(null, EventArgs.Empty);
 
             Assert.Equal(new[] { "second", "first", "process-wide" }, ran);
-            Assert.Equal(0, Module1.dc);
-            Assert.Equal(0u, Module1.du);
+            Assert.Equal(0, Module1.ModuleRefCount);
+            Assert.Equal(0u, Module1.__exit_list_size_m);
             Assert.Equal(0u, Module1.__exit_list_size_app_domain);
             Assert.False(Module1.IsLockInitialized());
             Assert.False(Module1.NeedsUninitialization());
 
             Module1.ResetUninitialized();
             Module1.LoadModule();
-            Assert.Equal(1, Module1.dc);
+            Assert.Equal(1, Module1.ModuleRefCount);
             Assert.True(Module1.IsLockInitialized());
         }
 
@@ -62,11 +62,11 @@ namespace HeadSets.Tests
         public void TheLockIsFreedByTheReleaseThatBringsItsCountToZero()
         {
             int held = Module1.LockRefCount;
-            object lockObject = Module1.gy();
+            object lockObject = Module1.GetLockObject();
 
             for (int i = 1; i < held; i++)
                 Module1.ReleaseLockReference();
-            Assert.Same(lockObject, Module1.gy());
+            Assert.Same(lockObject, Module1.GetLockObject());
             Module1.ReleaseLockReference();
             Assert.True(Module1.LockHandle == null);
 
@@ -79,11 +79,11 @@ namespace HeadSets.Tests
         {
             try
             {
-                Module1.db = false;
+                Module1.DefaultDomainInitializedPerProcess = false;
                 Assert.True(Module1.NeedsInitialization());
 
-                Module1.db = true;
-                Module1.di = false;
+                Module1.DefaultDomainInitializedPerProcess = true;
+                Module1.DefaultDomainInitializedNative = false;
                 Module1.__scrt_current_native_startup_state = __scrt_native_startup_state.uninitialized;
                 Assert.True(Module1.NeedsInitialization());
 
@@ -92,8 +92,8 @@ namespace HeadSets.Tests
             }
             finally
             {
-                Module1.db = true;
-                Module1.di = true;
+                Module1.DefaultDomainInitializedPerProcess = true;
+                Module1.DefaultDomainInitializedNative = true;
                 Module1.__scrt_current_native_startup_state = __scrt_native_startup_state.initialized;
             }
         }
