@@ -107,8 +107,8 @@ namespace HeadSets.Plantronics.PlantronicsSdkAdapter
                 deviceListener->onHeadsetButtonPressed = &global::Module1.OnHeadsetButtonPressed;
                 deviceListener->onHeadsetStateChanged = &global::Module1.OnHeadsetStateChanged;
 
-                global::Module1.cj = (nint)deviceEvents;
-                global::Module1.ch = (nint)deviceListener;
+                global::Module1.DeviceEventCallback = (nint)deviceEvents;
+                global::Module1.DeviceListenerCallback = (nint)deviceListener;
                 return (int)sessionManager->registerSinks(sessionManager, deviceEvents, deviceListener, callEvents, sessionEvents);
             }
         }
@@ -120,8 +120,8 @@ internal partial class Module1
     /// <summary>
     /// The two device callbacks that AddDeviceCallback handed to the runtime.
     /// </summary>
-    internal static nint cj;
-    internal static nint ch;
+    internal static nint DeviceEventCallback;
+    internal static nint DeviceListenerCallback;
 
     // The native entries of the four bool handlers: the runtime reads their answer as one byte.
     [UnmanagedCallersOnly]

@@ -70,14 +70,14 @@ namespace HeadSets.Plantronics.PlantronicsSdkAdapter
             return AddDeviceCallback();
         }
         /// <summary>
-        /// Always returns 0 after clearing cj and ch.
+        /// Always returns 0 after clearing DeviceEventCallback and DeviceListenerCallback.
         /// </summary>
         public static unsafe int HSDisconnected()
         {
             Logging.WriteTrace(Tag, "DeviceDisconnected");
 
-            global::Module1.cj = 0;
-            global::Module1.ch = 0;
+            global::Module1.DeviceEventCallback = 0;
+            global::Module1.DeviceListenerCallback = 0;
             return 0;
         }
         #endregion

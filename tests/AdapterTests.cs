@@ -93,13 +93,13 @@ namespace HeadSets.Tests
         public void DisconnectClearsTheDeviceCallbacks()
         {
             Assert.Equal(0, Adapter.HSConnected());
-            Assert.NotEqual(0, Module1.cj);
-            Assert.NotEqual(0, Module1.ch);
+            Assert.NotEqual(0, Module1.DeviceEventCallback);
+            Assert.NotEqual(0, Module1.DeviceListenerCallback);
 
             Assert.Equal(0, Adapter.HSDisconnected());
 
-            Assert.Equal(0, Module1.cj);
-            Assert.Equal(0, Module1.ch);
+            Assert.Equal(0, Module1.DeviceEventCallback);
+            Assert.Equal(0, Module1.DeviceListenerCallback);
         }
 
         class TraceLines : TraceListener
