@@ -101,8 +101,8 @@ internal partial class Module1
       global::DeviceEventArgs* args)
     {
         // Reads the byte at offset 8 of the argument block. Any non-zero value logs as true.
-        bool onMuteStateChanged = *((byte*)args + 8) != 0;
-        global::HeadSets.Logging.WriteTrace(global::HeadSets.Plantronics.PlantronicsSdkAdapter.Adapter.Tag, "CMDeviceEventCallback::onMuteStateChanged = " + onMuteStateChanged); 
+        bool muted = *((byte*)args + 8) != 0;
+        global::HeadSets.Logging.WriteTrace(global::HeadSets.Plantronics.PlantronicsSdkAdapter.Adapter.Tag, "CMDeviceEventCallback::onMuteStateChanged = " + muted); 
 
         // Only a byte of exactly 1 raises Status 1. Every other value raises Status 0, including
         // non-zero values that the line above logs as true.
@@ -458,7 +458,7 @@ internal partial class Module1
     [ReliabilityContractAttribute(Consistency.WillNotCorruptState, Cer.Success)]
     [PrePrepareMethod]
     [SecurityCritical]
-    internal static void DomainUnload(object A_0, global::System.EventArgs A_1)
+    internal static void DomainUnload(object sender, global::System.EventArgs e)
     {
         // Only a domain that finished initialization tears anything down.
         if (Initialized != 0)
@@ -495,7 +495,7 @@ internal partial class Module1
     [MethodImpl(MethodImplOptions.PreserveSig)]
     [DllImport("msvcrt.dll", CallingConvention = CallingConvention.Cdecl, EntryPoint = "malloc")]
     [SuppressUnmanagedCodeSecurity]
-    internal static unsafe extern void* @new(uint p0);
+    internal static unsafe extern void* @new(uint size);
 
     [MethodImpl(MethodImplOptions.PreserveSig)]
     [DllImport("msvcrt.dll", CallingConvention = CallingConvention.Cdecl, EntryPoint = "free")]
@@ -517,14 +517,14 @@ internal partial class Module1
     internal static extern void ShutDownSpokesRuntime();
     [DllImport("HeadsetSdk.dll", CallingConvention = CallingConvention.Cdecl, SetLastError = true, EntryPoint = "getSessionManager")]
     [SuppressUnmanagedCodeSecurity]
-    internal static extern unsafe global::SMResult getSessionManager(global::ISessionManager** p0);
+    internal static extern unsafe global::SMResult getSessionManager(global::ISessionManager** sessionManager);
     [DllImport("HeadsetSdk.dll", CallingConvention = CallingConvention.Cdecl, SetLastError = true, EntryPoint = "InitSpokesRuntime")]
     [SuppressUnmanagedCodeSecurity]
     internal static extern int InitSpokesRuntime();
     [MethodImpl(MethodImplOptions.PreserveSig)]
     [DllImport("msvcrt.dll", CallingConvention = CallingConvention.Cdecl, EntryPoint = "free")]
     [SuppressUnmanagedCodeSecurity]
-    internal static extern unsafe void delete(void* p0);
+    internal static extern unsafe void delete(void* p);
     [MethodImpl(MethodImplOptions.PreserveSig)]
     [DllImport("msvcrt.dll", CallingConvention = CallingConvention.Cdecl, EntryPoint = "_getFiberPtrId")]
     [SuppressUnmanagedCodeSecurity]
