@@ -342,20 +342,19 @@ internal partial class Module1
     {
         // Copies a 16-byte GUID: a 4-byte first field read as int and cast to uint (bit pattern
         // kept), two 2-byte fields at offsets 4 and 6, then single bytes 8 through 15.
-        global::System.Guid result = new global::System.Guid((uint)*(int*)guid, *(ushort*)((byte*)guid + 4), *(ushort*)((byte*)guid + 6), *((byte*)guid + 8), *((byte*)guid + 9), *((byte*)guid + 10), *((byte*)guid + 11), *((byte*)guid + 12), *((byte*)guid + 13), *((byte*)guid + 14), *((byte*)guid + 15));
-        return result;
+        return new global::System.Guid((uint)*(int*)guid, *(ushort*)((byte*)guid + 4), *(ushort*)((byte*)guid + 6), *((byte*)guid + 8), *((byte*)guid + 9), *((byte*)guid + 10), *((byte*)guid + 11), *((byte*)guid + 12), *((byte*)guid + 13), *((byte*)guid + 14), *((byte*)guid + 15));
     }
     [return: MarshalAsAttribute(UnmanagedType.U1)]
     internal static bool __scrt_is_safe_for_managed_code()
     {
         // True only when the reason value is above 1. A reason of 0 or 1 gives false.
-        return (__scrt_native_dllmain_reason > (uint)1) ? true : false;
+        return __scrt_native_dllmain_reason > 1;
     }
 
     [SecuritySafeCritical]
     internal static unsafe int DoNothing(void* cookie)
     {
-        GC.KeepAlive((object)0x7fffffff);
+        GC.KeepAlive(int.MaxValue);
         // Always returns 0.
         return 0;
     }
@@ -439,20 +438,16 @@ internal partial class Module1
         // The exit callbacks run first, before any state below is cleared.
         _exit_callback();
         DefaultDomainInitializedPerProcess = false;
-        int result;
         // _cexit runs and the start-up state is reset only while DefaultDomainStartedCrt is set. It
-        // is cleared afterwards, so a second call skips _cexit. The result is 0 on both branches.
+        // is cleared afterwards, so a second call skips _cexit.
         if (DefaultDomainStartedCrt)
         {
             _cexit();
             __scrt_current_native_startup_state = global::__scrt_native_startup_state.uninitialized;
-            result = 0;
             DefaultDomainStartedCrt = false;
         }
-        else
-            result = 0;
         DefaultDomainInitializedNative = false;
-        return result;
+        return 0;
     }
 
     [ReliabilityContractAttribute(Consistency.WillNotCorruptState, Cer.Success)]
@@ -574,7 +569,7 @@ internal partial class Module1
         }
         catch
         {
-            ThrowNestedModuleLoadException(innerException, (Exception)null);
+            ThrowNestedModuleLoadException(innerException, null);
         }
     }
 
@@ -628,8 +623,8 @@ internal partial class Module1
         catch
         {
             if (referenceAdded)
-                Cleanup(e, (Exception)null);
-            ThrowModuleLoadException(GcRootGet((global::GcRootString*)e), (Exception)null);
+                Cleanup(e, null);
+            ThrowModuleLoadException(GcRootGet((global::GcRootString*)e), null);
         }
     }
 
@@ -638,7 +633,7 @@ internal partial class Module1
     {
         // The handle is kept pointer-sized at the start of the root, so it fits on 32-bit and
         // 64-bit alike.
-        global::System.Runtime.InteropServices.GCHandle handle = (global::System.Runtime.InteropServices.GCHandle)new IntPtr(*(nint*)e);
+        global::System.Runtime.InteropServices.GCHandle handle = (global::System.Runtime.InteropServices.GCHandle)(*(nint*)e);
         return (string)handle.Target;
     }
 
@@ -646,7 +641,7 @@ internal partial class Module1
     [SecurityCritical]
     internal static unsafe global::GcRootString* GcRootSet(global::GcRootString* e, string t)
     {
-        global::System.Runtime.InteropServices.GCHandle handle = (global::System.Runtime.InteropServices.GCHandle)new IntPtr(*(nint*)e);
+        global::System.Runtime.InteropServices.GCHandle handle = (global::System.Runtime.InteropServices.GCHandle)(*(nint*)e);
         handle.Target = t;
         return e;
     }
@@ -654,7 +649,7 @@ internal partial class Module1
     [SecurityCritical]
     internal static unsafe void GcRootFree(global::GcRootString* e)
     {
-        global::System.Runtime.InteropServices.GCHandle handle = (global::System.Runtime.InteropServices.GCHandle)new IntPtr(*(nint*)e);
+        global::System.Runtime.InteropServices.GCHandle handle = (global::System.Runtime.InteropServices.GCHandle)(*(nint*)e);
         // The slot is zeroed after Free so that no stale handle value stays behind.
         handle.Free();
         *(nint*)e = 0;
@@ -666,8 +661,7 @@ internal partial class Module1
     {
         // Allocated with a null target. GcRootSet fills in the string later, and GcRootFree must
         // release it.
-        IntPtr handle = (IntPtr)global::System.Runtime.InteropServices.GCHandle.Alloc((object)null);
-        *(nint*)e = (nint)handle.ToPointer();
+        *(nint*)e = (nint)global::System.Runtime.InteropServices.GCHandle.Alloc(null);
         return e;
     }
 
@@ -680,7 +674,7 @@ internal partial class Module1
         if (LockHandle != null)
             result = global::System.Runtime.InteropServices.GCHandle.FromIntPtr(new IntPtr(LockHandle));
         else
-            result = (ValueType)null;
+            result = null;
         return result;
     }
     [SecurityCritical]
@@ -696,12 +690,7 @@ internal partial class Module1
     [return: MarshalAs(UnmanagedType.U1)]
     internal static bool IsLockInitialized()
     {
-        bool result;
-        if (GetLockObject() == null)
-            result = false;
-        else
-            result = true;
-        return result;
+        return GetLockObject() != null;
     }
     [SecurityCritical]
     [DebuggerStepThrough]
@@ -745,9 +734,8 @@ internal partial class Module1
     [SecurityCritical]
     internal static unsafe int _initatexit_m()
     {
-        bool expected = true;
         int result = 0;
-        if (AllocGlobalLock() == expected)
+        if (AllocGlobalLock())
         {
             // 128 bytes hold 32 four-byte entries, which matches the size of 32 set below (128 / 4
             // = 32).
@@ -768,8 +756,7 @@ internal partial class Module1
     [SecurityCritical]
     internal static unsafe int _initatexit_app_domain()
     {
-        bool expected = true;
-        if (AllocGlobalLock() == expected)
+        if (AllocGlobalLock())
         {
             IntPtr buffer = Marshal.AllocHGlobal(128);
             // Stored encoded like the process-wide list. Begin equal to end means no entries yet.
@@ -791,7 +778,7 @@ internal partial class Module1
     {
         ModuleHandle moduleHandle = GetThisModuleHandle();
         // The pointer value is reinterpreted as an int metadata token of this module.
-        RuntimeMethodHandle methodHandle = moduleHandle.ResolveMethodHandle((int)(void*)methodToken);
+        RuntimeMethodHandle methodHandle = moduleHandle.ResolveMethodHandle((int)methodToken);
         global::System.IntPtr functionPointer = methodHandle.GetFunctionPointer();
         return (delegate*<void*>)functionPointer.ToPointer();
     }
