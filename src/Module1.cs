@@ -316,7 +316,7 @@ internal partial class Module1
       global::System.Exception innerException,
       global::System.Exception nestedException)
     {
-        throw new global::CrtImplementationDetails.ModuleLoadExceptionHandlerException("A nested exception occurred after the primary exception that caused the C++ module to fail to load.\n", innerException, nestedException);
+        throw new global::CrtImplementationDetails.ModuleLoadExceptionHandlerException(global::CrtImplementationDetails.ModuleLoadException.Nested, innerException, nestedException);
     }
 
     internal static void ThrowModuleLoadException(string errorMessage)
@@ -821,8 +821,7 @@ namespace CrtImplementationDetails
     internal class ModuleLoadException : Exception
     {
         /// <summary>
-        /// Must match the text in ThrowNestedModuleLoadException, which passes its own copy of this
-        /// string.
+        /// The message that ThrowNestedModuleLoadException passes.
         /// </summary>
         public const string Nested = "A nested exception occurred after the primary exception that caused the C++ module to fail to load.\n";
         /// <summary>
